@@ -170,10 +170,7 @@ public class PlayerController : MonoBehaviour
             {
                 SmokeTriggerEvent?.Invoke(this, "Bush");
                 Bush.SetActive(false);
-                // QuitCastor already calls ShowPlayer, so the exit trigger and sound run twice
-                // here.
                 QuitCastor();
-                ShowPlayer();
                 // The dam appears 3 seconds later; the coroutine belongs to this component and
                 // stops if it is disabled or destroyed.
                 StartCoroutine(BuildMeADam(3));

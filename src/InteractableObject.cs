@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Marks what the player can possess.
+public class InteractableObject : MonoBehaviour
+{
+}

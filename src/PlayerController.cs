@@ -96,7 +96,7 @@ public class PlayerController : MonoBehaviour
             newGameObject.name = "Cailloux";
             Possessing = newGameObject.GetComponent<InteractableObject>();
         }
-        else if (InteractableObjectGO != null && (InteractableObjectGO.name == "Bush" || InteractableObjectGO.name == "Valve" || InteractableObjectGO.name == "Tronc_Partie2"))
+        else if (InteractableObjectGO != null && (InteractableObjectGO.name == "Bush" || InteractableObjectGO.name == "Valve" || InteractableObjectGO.name == "Tronc_Partie2" || InteractableObjectGO.name == "FilterPlaceHolder"))
         {
             //do nothing
         }

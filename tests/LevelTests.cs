@@ -94,7 +94,9 @@ public class LevelTests
     public void FilterTakesTheFenceBeforeTheRock()
     {
         Start();
-        Run(RockFromPile + ", touch FilterPlaceHolder");
+        Run("touch FilterPlaceHolder");
+        Assert.Equal("Player at (0.00, 0.00), sprite down, flipX False, alpha 1, possessing none\n", Run("press e"));
+        Run("release e, leave FilterPlaceHolder, " + RockFromPile + ", touch FilterPlaceHolder");
         Assert.Equal("Player: trigger Impossible\nPlayer at (0.00, 0.00), sprite down, flipX False, alpha 0, possessing Cailloux\n", Run("press e"));
         Run("release e, press q, release q, leave FilterPlaceHolder");
         Assert.Contains("Filtre smoke: particles\nFenceInWater: active True\nGrillage1: destroyed\nPlayer: trigger ExitPossession", Run(Fence));

@@ -207,9 +207,9 @@ public class PlayerController : MonoBehaviour
     }
 
     //wait for castor to be fed
-    private IEnumerator BuildMeADam(int arg)
+    private IEnumerator BuildMeADam(int seconds)
     {
-        yield return new WaitForSeconds(arg);
+        yield return new WaitForSeconds(seconds);
         SmokeTriggerEvent?.Invoke(this, "Dam");
         DamInRiver.SetActive(true);
         
@@ -217,10 +217,10 @@ public class PlayerController : MonoBehaviour
 
     private void ShowPlayer()
     {
-        Color tmp = spriteRenderer.color;
+        Color color = spriteRenderer.color;
         // Color channels run from 0 to 1, so any value of 1 or more shows the sprite fully opaque.
-        tmp.a = (255);
-        spriteRenderer.color = tmp;
+        color.a = (255);
+        spriteRenderer.color = color;
         animator.SetTrigger("ExitPossession");
         audioSource.clip = exitPossessionSound;
         audioSource.Play();
@@ -228,9 +228,9 @@ public class PlayerController : MonoBehaviour
 
     private void HidePlayer()
     {
-        Color tmp = spriteRenderer.color;
-        tmp.a = (0);
-        spriteRenderer.color = tmp;
+        Color color = spriteRenderer.color;
+        color.a = (0);
+        spriteRenderer.color = color;
         animator.SetTrigger("TakePossession");
         audioSource.clip = enterPossessionSound;
         audioSource.Play();

@@ -219,7 +219,7 @@ public class PlayerController : MonoBehaviour
     {
         Color color = spriteRenderer.color;
         // Color channels run from 0 to 1, so any value of 1 or more shows the sprite fully opaque.
-        color.a = (255);
+        color.a = 255;
         spriteRenderer.color = color;
         animator.SetTrigger("ExitPossession");
         audioSource.clip = exitPossessionSound;
@@ -229,7 +229,7 @@ public class PlayerController : MonoBehaviour
     private void HidePlayer()
     {
         Color color = spriteRenderer.color;
-        color.a = (0);
+        color.a = 0;
         spriteRenderer.color = color;
         animator.SetTrigger("TakePossession");
         audioSource.clip = enterPossessionSound;
@@ -319,7 +319,7 @@ public class PlayerController : MonoBehaviour
 
         }
         //negatif x 
-        if((x < -0.5 && y > 0.5))
+        if (x < -0.5 && y > 0.5)
         {
             chosenOrientation = playerOrientations[3];
             isFlip = true;
